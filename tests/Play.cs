@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -64,30 +65,37 @@ public class Play : IDisposable
 	protected static GameObject[] Runes(Func<string, bool> kind)
 	{
 		return Engine.m_Live.FindAll(obj => obj.GetComponent<BoxCollider>() != null && obj.GetComponent<BoxCollider>().enabled &&
-			obj.GetComponent<UIButtonMessage>() != null && kind(obj.GetComponent<UIButtonMessage>().functionName)).ToArray();
+			obj.GetComponent<UIButtonMessage>() != null && obj.GetComponent<UIButtonMessage>().functionName.StartsWith("OnRunePress") &&
+			kind(obj.GetComponent<UIButtonMessage>().functionName)).ToArray();
 	}
 
-	static bool Normal(string function) { return function.StartsWith("OnRunePress") && char.IsDigit(function[11]); }
+	static bool Normal(string function) { return char.IsDigit(function[11]); }
 
-	// Waits for a touchable rune of a kind; with bKeepAlive it taps normal runes before they fall out.
-	protected static GameObject WaitRune(Func<string, bool> kind, bool bKeepAlive = false)
+	// Waits for a touchable rune of a kind, and keeps the stage going meanwhile by touching the runes
+	// of gauges 2 and 3 before they fall out.
+	protected static GameObject WaitRune(Func<string, bool> kind)
 	{
 		for (int i = 0; i < 30 * 40; i++)
 		{
 			GameObject[] found = Runes(kind);
 			if (found.Length > 0)
-				return found[0];
-			if (bKeepAlive)
-				foreach (GameObject rune in Runes(Normal))
-					if (rune.transform.position.y < -200)
-						Engine.Tap(rune.name);
+				return found.OrderBy(rune => rune.transform.position.y).Last();
+			foreach (GameObject rune in Runes(f => f[11] == '2' || f[11] == '3'))
+				if (rune.transform.position.y < -200)
+					Touch(rune);
 			Engine.Step();
 		}
 		throw new Exception("no such rune came");
 	}
 
+	// Touches a rune within the frame, as its handler runs at the touch.
+	protected static void Touch(GameObject rune)
+	{
+		Assert.Null(Engine.Tap(rune.name));
+	}
+
 	protected static void TapNormalRune()
 	{
-		Tap(WaitRune(Normal).name);
+		Touch(WaitRune(Normal));
 	}
 }

@@ -1,0 +1,139 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StageTests : Play
+{
+	[Fact]
+	public void LaunchShowsTheStartScreen()
+	{
+		PlayerPrefs.SetInt("SaveLanguage", 3);
+		Launch();
+		foreach (string button in new[] { "Button (Start)", "Button (Upgrade)", "Button (Option)", "Button (AboutUs)", "Button (Archive)", "Button (Leaderboad)" })
+			Assert.NotNull(Find(button).GetComponent<UIButtonMessage>().target);
+		Assert.False(Shown("Sprite (MusicOff)"));
+		Assert.False(Shown("Sprite (FxSoundOff)"));
+		Assert.Equal("German", Localization.language);
+		Assert.Equal(1, Find("Camera").GetComponent<Camera>().orthographicSize);
+		Assert.Equal("", Text("Label (KilledMob)"));
+	}
+
+	[Fact]
+	public void AStageShowsTheHudTheMonsterAndARuneInEachLane()
+	{
+		PlayerPrefs.SetInt("SaveKillMon", 7);
+		Tap("Button (Start)");
+		Assert.Equal("7", Text("Label (TopScore)"));
+		Assert.Equal("1", Text("Label (CharLv)"));
+		Assert.Equal("10", Text("Label (DMG)"));
+		Assert.Equal("MobName1", Find("Label (MobName)").GetComponent<UILocalize>().key);
+		Assert.Equal("1", Text("Label (Level)"));
+		Assert.NotNull(Find("Monster-1"));
+		Assert.Empty(Runes(f => true));
+		Engine.Wait(1.1f);
+		Assert.Equal(new float[] { -185, -115, -35, 35, 115, 185 }, Runes(f => true).Select(r => (float)System.Math.Round(r.transform.position.x)).OrderBy(x => x));
+		Engine.Wait(0.3f);
+		Assert.Equal("CharAttack", Trigger("Witch"));
+		Assert.Equal("10", Text("DamageCounter"));
+		Assert.True(Bar("Progress Bar (MobHp)") < 1);
+	}
+
+	[Fact]
+	public void TheResultShowsTheBestAndTheGemsThenShareReplayAndHome()
+	{
+		Tap("Button (Start)");
+		while (Find("Result") == null)
+			Engine.Wait(1);
+		Assert.Equal("Best Score", Trigger("Result"));
+		Assert.Equal(Saved("SaveKillMon").ToString(), Text("Label (My Best Score)"));
+		Assert.True(Saved("SaveKillMon") > 0);
+		Assert.Equal(Saved("SaveGem").ToString(), Text("Label (Get Gem)"));
+		Tap("Button (Share)");
+		Assert.Contains("SDK: share the screenshot", m_Out.ToString());
+		Tap("Button (Replay)");
+		Assert.Null(Find("Result"));
+		Assert.NotNull(Find("TopScore"));
+		while (Find("Result") == null)
+			Engine.Wait(1);
+		Tap("Button (Home)");
+		Assert.Null(Find("Result"));
+		Assert.NotNull(Find("Button (Start)"));
+	}
+
+	[Fact]
+	public void NormalAndFastRunesFillTheGaugeUntilTheSkillHits()
+	{
+		StartStage();
+		GameObject rune = WaitRune(f => f == "OnRunePress1");
+		Engine.Wait(0.5f);
+		float fTime = Bar("Progress Bar (Time)");
+		Touch(rune);
+		Assert.Equal(0.2f, Bar("Progress (Skill)-1"), 3);
+		Assert.False(rune.GetComponent<UISprite>().enabled);
+		Assert.StartsWith("Destroy Particle", rune.transform.GetChild(1).name);
+		Assert.StartsWith("Ball_", SoundEffect.audioSource.m_LastClip.name);
+		Engine.Step();
+		Assert.True(Bar("Progress Bar (Time)") > fTime);
+		rune = WaitRune(f => f == "OnRunePress1Fast");
+		int nPoint = int.Parse(rune.GetComponentsInChildren<UILabel>().First(l => l.name == "SkillPoint").text);
+		Touch(rune);
+		if (nPoint < 4)
+			Assert.Equal((1 + nPoint) / 5f, Bar("Progress (Skill)-1"), 3);
+		while (Trigger("Witch") != "Skill-1 Motion")
+			Touch(WaitRune(f => f.StartsWith("OnRunePress1")));
+		Assert.Equal(0, Bar("Progress (Skill)-1"));
+		Assert.NotNull(Find("Skill-1"));
+		Assert.Equal("30", Engine.m_Live.FindLast(obj => obj.name == "DamageCounter (Skill)").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void AGemRuneGivesLevelTimesCountGems()
+	{
+		StartStage();
+		GameObject gem = WaitRune(f => f == "OnRunePressGem");
+		int nGems = Saved("SaveGem");
+		Assert.Equal("2", gem.GetComponentInChildren<UILabel>().text);
+		Touch(gem);
+		Assert.Equal(nGems + 2, Saved("SaveGem"));
+		Assert.Equal("Gem", SoundEffect.audioSource.m_LastClip.name);
+	}
+
+	[Fact]
+	public void ARottenRuneFromLevelTwoEmptiesTheGauges()
+	{
+		PlayerPrefs.SetInt("SaveKillMonLv", 2);
+		Launch();
+		StartStage();
+		Key(KeyCode.A);
+		GameObject rotten = WaitRune(f => f == "OnRunePressFail");
+		while (Bar("Progress (Skill)-1") + Bar("Progress (Skill)-2") + Bar("Progress (Skill)-3") == 0)
+			TapNormalRune();
+		Touch(rotten);
+		Assert.Equal(0, Bar("Progress (Skill)-1") + Bar("Progress (Skill)-2") + Bar("Progress (Skill)-3"));
+		Assert.Equal("SkillReset", Trigger("InGame Time"));
+	}
+
+	[Fact]
+	public void ARuneAtTheBottomFailsInItsLaneAndCostsTime()
+	{
+		StartStage();
+		while (true)
+		{
+			GameObject[] runes = Runes(f => true);
+			int nFails = Engine.m_Live.Count(obj => obj.name == "Fx-Fail");
+			Engine.Step();
+			// A rune that starts in that frame clears the fail (CollisionCheck.Start), so such frames are passed over.
+			if (Engine.m_Live.Count(obj => obj.name == "Fx-Fail") == nFails || Runes(f => true).Except(runes).Any())
+				continue;
+			GameObject fail = Engine.m_Live.FindLast(obj => obj.name == "Fx-Fail");
+			Assert.Contains(runes, r => r == null && r.transform.position.x == fail.transform.position.x);
+			Engine.Step();
+			float fTime = Bar("Progress Bar (Time)");
+			string strKills = Text("Label (KilledMob)");
+			Engine.Step();
+			float fKillBonus = strKills == Text("Label (KilledMob)") ? 0 : 1;
+			Assert.True(fTime - Bar("Progress Bar (Time)") + fKillBonus / 25 > 0.5f / 25);
+			return;
+		}
+	}
+}
