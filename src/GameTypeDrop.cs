@@ -168,7 +168,7 @@ public class GameTypeDrop : MonoBehaviour {
 		float fMinDropSpeed = MyInfo.Instance.GetStageMgr().fMinDropSpeed;
 		float fMaxDropSpeed = MyInfo.Instance.GetStageMgr().fMaxDropSpeed;
 		float fMinDropSpeedLim = MyInfo.Instance.GetStageMgr().fMinDropSpeedLim;
-		float fMaxDropSpeedLim = MyInfo.Instance.GetStageMgr().fMinDropSpeedLim;
+		float fMaxDropSpeedLim = MyInfo.Instance.GetStageMgr().fMaxDropSpeedLim;
 
 		float fCalMinDropSpeed = fMinDropSpeed - fDecSpeed;
 		float fCalMaxDropSpeed = fMaxDropSpeed - fDecSpeed;
