@@ -137,3 +137,84 @@ public class StageTests : Play
 		}
 	}
 }
+
+public class FightTests : Play
+{
+	[Fact]
+	public void KillsGiveGemsByKillsThisLevelAndCountOnTheScreen()
+	{
+		PlayerPrefs.SetInt("SaveKillMonLv", 3);
+		Launch();
+		StartStage();
+		Engine.Wait(1.5f);
+		float fTime = Bar("Progress Bar (Time)");
+		Key(KeyCode.A);
+		Assert.True(Bar("Progress Bar (Time)") > fTime);
+		Assert.Equal("3", Text("GemCnt"));
+		Key(KeyCode.A, 4);
+		Assert.Equal(3 + 3 + 4 + 4 + 4, Saved("SaveGem"));
+		Assert.Equal("4", Engine.m_Live.FindLast(obj => obj.name == "GemCnt").GetComponent<UILabel>().text);
+		Assert.Equal("5", Text("Label (KilledMob)"));
+		Assert.Equal("5", Text("Label (TopScore)"));
+		Assert.NotNull(Find("Monster-6"));
+		Engine.Wait(0.6f);
+		Assert.Equal("3", Text("Label (Level)"));
+	}
+
+	[Fact]
+	public void ATypeOneMonsterComesWithTheKingPopupAndShakesTheCamera()
+	{
+		StartStage();
+		Key(KeyCode.A, 5);
+		Engine.Wait(0.6f);
+		Assert.Null(Find("Mob Info (King)"));
+		Key(KeyCode.A);
+		Engine.Wait(0.6f);
+		Assert.NotNull(Find("Mob Info (King)"));
+		Assert.NotEqual(0, Find("Camera").transform.localPosition.x);
+	}
+
+	[Fact]
+	public void TheThirtyFifthKillRaisesTheSavedLevel()
+	{
+		StartStage();
+		Key(KeyCode.A, 34);
+		Assert.Equal(1, Saved("SaveKillMonLv"));
+		Key(KeyCode.A);
+		Assert.Equal(2, Saved("SaveKillMonLv"));
+		Engine.Wait(0.6f);
+		Assert.Equal("2", Text("Label (Level)"));
+	}
+
+	[Fact]
+	public void TheTimeRunsOutIntoTheResult()
+	{
+		StartStage();
+		float fTime = Bar("Progress Bar (Time)");
+		Engine.Wait(1);
+		Assert.True(Bar("Progress Bar (Time)") < fTime);
+		Assert.False(Find("Sound TickTock").GetComponent<AudioSource>().enabled);
+		while (Bar("Progress Bar (Time)") > 0.15f)
+			Engine.Step();
+		Assert.True(Find("Sound TickTock").GetComponent<AudioSource>().enabled);
+		while (Find("Result") == null)
+			Engine.Step();
+		Assert.Null(Find("InGame Time"));
+		Assert.False(Find("Sound TickTock").GetComponent<AudioSource>().enabled);
+	}
+
+	[Fact]
+	public void AfterASpeedUpPastBothLimitsDropsFallBetweenThem()
+	{
+		PlayerPrefs.SetInt("SaveKillMonLv", 46);
+		Launch();
+		StartStage();
+		Key(KeyCode.A, 35);
+		GameObject[] before = Runes(f => true);
+		Engine.Wait(4);
+		float[] durations = Runes(f => true).Except(before).Select(r => r.GetComponent<TweenTransform>().duration).ToArray();
+		Assert.NotEmpty(durations);
+		Assert.All(durations, d => Assert.InRange(d, 2.5f, 3.5f));
+		Assert.Contains(durations, d => d > 2.6f);
+	}
+}
