@@ -82,7 +82,7 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(System.Type type)
 		{
-			foreach (GameObject obj in Engine.m_Live.ToArray())
+			foreach (GameObject obj in Engine.m_Live)
 			{
 				Component comp = obj.GetComponent(type);
 				if (comp != null)
