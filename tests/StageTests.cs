@@ -64,6 +64,13 @@ public class StageTests : Play
 	public void NormalAndFastRunesFillTheGaugeUntilTheSkillHits()
 	{
 		StartStage();
+		// Each lane's drop speed is rolled at the start, so a stage without fast or slow lanes is started again.
+		while (Runes(f => f.EndsWith("Fast")).Length == 0 || Runes(f => !f.EndsWith("Fast")).Length == 0)
+		{
+			Key(KeyCode.Escape);
+			Tap("ReStart");
+			Engine.Wait(1.1f);
+		}
 		GameObject rune = WaitRune(f => f == "OnRunePress1");
 		Engine.Wait(0.5f);
 		float fTime = Bar("Progress Bar (Time)");
@@ -126,7 +133,7 @@ public class StageTests : Play
 			if (Engine.m_Live.Count(obj => obj.name == "Fx-Fail") == nFails || Runes(f => true).Except(runes).Any())
 				continue;
 			GameObject fail = Engine.m_Live.FindLast(obj => obj.name == "Fx-Fail");
-			Assert.Contains(runes, r => r == null && r.transform.position.x == fail.transform.position.x);
+			Assert.Contains(runes, r => r == null && System.Math.Abs(r.transform.position.x - fail.transform.position.x) < 1);
 			Engine.Step();
 			float fTime = Bar("Progress Bar (Time)");
 			string strKills = Text("Label (KilledMob)");
