@@ -14,23 +14,27 @@ public class CameraShake : MonoBehaviour {
 	public float shakeAmount = 2f;
 	public float decreaseFactor = 2f;
 	
+	// The camera's resting local position, which the shake offsets and restores.
+	Vector3 originalPos;
 	
 	void Awake(){
 		if(camTransform == null){
 			camTransform = GetComponent(typeof(Transform)) as Transform;
 		}
+		originalPos = camTransform.localPosition;
 	}
 	
 	void Update(){
 		
 		if (shake > 0)
 		{
-			camTransform.localPosition = Random.insideUnitSphere * shakeAmount;
+			camTransform.localPosition = originalPos + Random.insideUnitSphere * shakeAmount;
 			// The timer drops by `decreaseFactor` each second. For example, shake = 1 with
 			// decreaseFactor = 2 lasts 0.5 s.
 			shake -= Time.deltaTime * decreaseFactor;
 		}else{
 			shake = 0f;
+			camTransform.localPosition = originalPos;
 		}
 	}	
 }
