@@ -55,16 +55,16 @@ using UnityEngine;
     {
         string soundName = "Sounds/" + soundNames[index];
 
-		// One-shot clips layer on top of whatever is playing. Looped clips replace the source
-		// clip.
+		// One-shot clips layer on top of whatever is playing and leave its loop as it is. Looped
+		// clips replace the source clip.
 		if(!IsLoop)
         	audioSource.PlayOneShot(Resources.Load(soundName) as AudioClip);
 		else
 		{
 			audioSource.clip = Resources.Load(soundName) as AudioClip;
 			audioSource.Play();
+			audioSource.loop = IsLoop;
 		}
-		audioSource.loop = IsLoop;
 		// Volume is reset to 1 on every play. PlaySoundRandomVolume overrides it afterwards.
 		audioSource.volume = 1f;
     }
