@@ -338,11 +338,11 @@ public class MyInfo : MonoBehaviour {
 	{
 		string DmgStr = string.Empty;
 		// For example, 25000 → "25K", and 12345678 → 12345678/10000 = 1234 → "12.34M".
-		if(9999 >= fDamage)
+		if(10000 > fDamage)
 		{
 			DmgStr = fDamage.ToString();
 		}
-		else if(10000 <= fDamage && 990000 >= fDamage)
+		else if(10000 <= fDamage && 1000000 > fDamage)
 		{
 			float null_d = fDamage / 1000;
 			DmgStr = null_d.ToString() + "K";
@@ -357,8 +357,8 @@ public class MyInfo : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Splits the digits into dot-separated pairs counted from the right. For example, 12345 →
-	/// "1.23.45" and 1234 → "12.34". Two digits or fewer are returned unchanged.
+	/// Puts a dot before the last two digits. For example, 12345 → "123.45" and 1234 → "12.34".
+	/// Two digits or fewer are returned unchanged.
 	/// </summary>
 	string NumberProc(int num)
 	{
@@ -371,18 +371,18 @@ public class MyInfo : MonoBehaviour {
 		
 		if(2 < iSrcLen)
 		{
-			if (iSrcLen % 2 != 0) strRet = strRet + src.Substring(0, iSrcLen % 2) + ".";
+			if (iSrcLen % 2 != 0) strRet = strRet + src.Substring(0, iSrcLen % 2);
 			src = src.Substring(iSrcLen % 2);
 			iSrcLen = src.Length;
 			
 			while(2 < iSrcLen )
 			{
-				strRet = strRet + src.Substring(0, 2) + ".";
+				strRet = strRet + src.Substring(0, 2);
 				src = src.Substring(2);
 				iSrcLen = src.Length;	
 			}
 			
-			strRet += src;
+			strRet += "." + src;
 		}
 		else	
 			return src;
