@@ -47,6 +47,8 @@ public class GameTypeDrop : MonoBehaviour {
 	private float m_fAddDecTime = 0;
 	private float m_fCheckDecTime = 0;
 	private float m_fDelSpeed = 0;
+	private float m_fLvDecTime = 0;
+	private float m_fLvDecSpeed = 0;
 	private bool m_IsUpdate = false;
 	private bool takeHiResShot = false;
 	private bool m_IsFast = false;
@@ -999,8 +1001,10 @@ public class GameTypeDrop : MonoBehaviour {
 		}
 
 		// This gives the lanes their first durations and intervals before OnStartDropBall spawns
-		// the first row.
-		SetDropBall (0, 0, 0, 0);
+		// the first row, less the monster level's decreases that every later roll keeps too.
+		m_fLvDecSpeed = MyInfo.Instance.GetStageMgr().fSpeedDec * (m_nMonLv-1);
+		m_fLvDecTime = MyInfo.Instance.GetStageMgr().fTimeDec * (m_nMonLv/10);
+		SetDropBall (m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 	}
 
 	void OnBase()
@@ -1506,7 +1510,7 @@ public class GameTypeDrop : MonoBehaviour {
 						// After a burst, lane 5's spawn is the point where the normal speed range
 						// is restored and the burst flag cleared.
 						if (i == 5 && m_fDelSpeed != 0) {
-							SetDropBall (0, 0, 0, 0);
+							SetDropBall (m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 							m_fDelSpeed = 0;
 						}
 					}
@@ -1660,7 +1664,7 @@ public class GameTypeDrop : MonoBehaviour {
 					m_IsFast = true;
 
 					Audio.enabled = true;
-					SetDropBall (0, 0, 0, 0);
+					SetDropBall (m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 				}
 			}
 			else {
@@ -1668,7 +1672,7 @@ public class GameTypeDrop : MonoBehaviour {
 					m_IsFast = false;
 							
 					Audio.enabled = false;
-					SetDropBall (0, 0, 0, 0);
+					SetDropBall (m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 				}
 			}
 		}
@@ -1736,13 +1740,15 @@ public class GameTypeDrop : MonoBehaviour {
 			MyInfo.Instance.SaveKillMonLv = m_nMonLv;
 
 			float val = MyInfo.Instance.GetStageMgr().fSpeedDec;
-			SetDropBall(0, val * (m_nMonLv-1), 0, 0);
+			m_fLvDecSpeed = val * (m_nMonLv-1);
+			SetDropBall(m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 
 			// On every tenth level the spawn intervals also shrink, by fTimeDec per ten levels.
 			// For example, level 20 gives 2 × fTimeDec.
 			if (m_nMonLv%10 == 0) {
 				float fTimeDec = MyInfo.Instance.GetStageMgr().fTimeDec;
-				SetDropBall(fTimeDec * (m_nMonLv/10), 0, 0, 0);
+				m_fLvDecTime = fTimeDec * (m_nMonLv/10);
+				SetDropBall(m_fLvDecTime, m_fLvDecSpeed, 0, 0);
 			}
 
 			m_fMonNameVal = 10.0f;
@@ -1818,7 +1824,7 @@ public class GameTypeDrop : MonoBehaviour {
 		float fAddDelSpeed = MyInfo.Instance.GetStageMgr().fMBDropSpd;
 		m_fDelSpeed = fAddDelSpeed;
 
-		SetDropBall (0, 0, fAddDelSpeed, nRan);
+		SetDropBall (m_fLvDecTime, m_fLvDecSpeed, fAddDelSpeed, nRan);
 		StartCoroutine("OnStartSetDropBall1", delayTime);
 	}
 
@@ -1835,7 +1841,7 @@ public class GameTypeDrop : MonoBehaviour {
 		float fAddDelSpeed = MyInfo.Instance.GetStageMgr().fBossDropSpd;
 		m_fDelSpeed = fAddDelSpeed;
 
-		SetDropBall (0, 0, fAddDelSpeed, nRan);
+		SetDropBall (m_fLvDecTime, m_fLvDecSpeed, fAddDelSpeed, nRan);
 		StartCoroutine("OnStartSetDropBall2", delayTime);
 	}
 
