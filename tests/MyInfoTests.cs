@@ -23,11 +23,22 @@ public class MyInfoRules
 	public void DamageTextIsPlainThenKThenDottedM()
 	{
 		Assert.Equal("9999", m_Info.GetDamageSrt(9999));
+		Assert.Equal("9999.5", m_Info.GetDamageSrt(9999.5f));
 		Assert.Equal("25K", m_Info.GetDamageSrt(25000));
 		Assert.Equal("990K", m_Info.GetDamageSrt(990000));
 		Assert.Equal("12.34M", m_Info.GetDamageSrt(12345678));
-		Assert.Equal("1.23.45M", m_Info.GetDamageSrt(123456789));
-		Assert.Equal("99M", m_Info.GetDamageSrt(990001));
+		Assert.Equal("123.45M", m_Info.GetDamageSrt(123456789));
+		Assert.Equal("999.999K", m_Info.GetDamageSrt(999999));
+		Assert.Equal("1.00M", m_Info.GetDamageSrt(1000000));
+	}
+
+	[Fact]
+	public void AOneShotLeavesALoopedClipLooping()
+	{
+		SoundEffect.Instance.PlaySound(SoundEffect.Gem, 0, true);
+		SoundEffect.Instance.PlaySoundRandom(SoundEffect.Ball);
+		Assert.True(SoundEffect.audioSource.loop);
+		Assert.Equal("Gem", SoundEffect.audioSource.clip.name);
 	}
 
 	[Fact]

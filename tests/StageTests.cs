@@ -179,6 +179,8 @@ public class FightTests : Play
 		Engine.Wait(0.6f);
 		Assert.NotNull(Find("Mob Info (King)"));
 		Assert.NotEqual(0, Find("Camera").transform.localPosition.x);
+		Engine.Wait(0.5f);
+		Assert.Equal(0, Find("Camera").transform.localPosition.x);
 	}
 
 	[Fact]
@@ -208,6 +210,27 @@ public class FightTests : Play
 			Engine.Step();
 		Assert.Null(Find("InGame Time"));
 		Assert.False(Find("Sound TickTock").GetComponent<AudioSource>().enabled);
+	}
+
+	// Level 29 takes 2.8 s off the drop durations of 4 to 7 s, and level 30 takes 2.9 s.
+	[Fact]
+	public void DropsKeepTheLevelsSpeedUpFromTheStartThroughTheTenthLevelAndTheFastWindow()
+	{
+		PlayerPrefs.SetInt("SaveKillMonLv", 29);
+		Launch();
+		StartStage();
+		Assert.All(Runes(f => true), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 2.5f, 4.2f));
+		Key(KeyCode.A, 35);
+		GameObject[] before = Runes(f => true);
+		Engine.Wait(3);
+		Assert.All(Runes(f => true).Except(before), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 1, 4.1f));
+		while (!Find("Sound TickTock").GetComponent<AudioSource>().enabled)
+			Engine.Step();
+		before = Runes(f => true);
+		while (!Runes(f => true).Except(before).Any() && Find("Result") == null)
+			Engine.Step();
+		Assert.NotEmpty(Runes(f => true).Except(before));
+		Assert.All(Runes(f => true).Except(before), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 1, 4.1f));
 	}
 
 	[Fact]
