@@ -147,6 +147,12 @@ public class StageTests : Play
 
 public class FightTests : Play
 {
+	// The fall durations of the live runes that are not among those given.
+	static float[] NewDurations(params GameObject[] before)
+	{
+		return Runes(f => true).Except(before).Select(r => r.GetComponent<TweenTransform>().duration).ToArray();
+	}
+
 	[Fact]
 	public void KillsGiveGemsByKillsThisLevelAndCountOnTheScreen()
 	{
@@ -219,18 +225,19 @@ public class FightTests : Play
 		PlayerPrefs.SetInt("SaveKillMonLv", 29);
 		Launch();
 		StartStage();
-		Assert.All(Runes(f => true), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 2.5f, 4.2f));
+		Assert.All(NewDurations(), d => Assert.InRange(d, 2.5f, 4.2f));
 		Key(KeyCode.A, 35);
 		GameObject[] before = Runes(f => true);
 		Engine.Wait(3);
-		Assert.All(Runes(f => true).Except(before), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 1, 4.1f));
+		Assert.All(NewDurations(before), d => Assert.InRange(d, 1, 4.1f));
 		while (!Find("Sound TickTock").GetComponent<AudioSource>().enabled)
 			Engine.Step();
 		before = Runes(f => true);
-		while (!Runes(f => true).Except(before).Any() && Find("Result") == null)
+		while (NewDurations(before).Length == 0 && Find("Result") == null)
 			Engine.Step();
-		Assert.NotEmpty(Runes(f => true).Except(before));
-		Assert.All(Runes(f => true).Except(before), r => Assert.InRange(r.GetComponent<TweenTransform>().duration, 1, 4.1f));
+		float[] durations = NewDurations(before);
+		Assert.NotEmpty(durations);
+		Assert.All(durations, d => Assert.InRange(d, 1, 4.1f));
 	}
 
 	[Fact]
@@ -242,7 +249,7 @@ public class FightTests : Play
 		Key(KeyCode.A, 35);
 		GameObject[] before = Runes(f => true);
 		Engine.Wait(4);
-		float[] durations = Runes(f => true).Except(before).Select(r => r.GetComponent<TweenTransform>().duration).ToArray();
+		float[] durations = NewDurations(before);
 		Assert.NotEmpty(durations);
 		Assert.All(durations, d => Assert.InRange(d, 2.5f, 3.5f));
 		Assert.Contains(durations, d => d > 2.6f);
