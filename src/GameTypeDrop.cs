@@ -1704,9 +1704,9 @@ public class GameTypeDrop : MonoBehaviour {
 		fGemCount += m_nCheckMonCnt * 0.1f;
 		fGemCount = fGemCount * m_nMonLv;
 
-		m_nGemCnt += (int)Mathf.RoundToInt (fGemCount);
-		MyInfo.Instance.SaveGem += (int)Mathf.RoundToInt (fGemCount);
-		MyInfo.Instance.SaveGemCumulative += (int)Mathf.RoundToInt (fGemCount);
+		m_nGemCnt += Mathf.RoundToInt (fGemCount);
+		MyInfo.Instance.SaveGem += Mathf.RoundToInt (fGemCount);
+		MyInfo.Instance.SaveGemCumulative += Mathf.RoundToInt (fGemCount);
 
 		GameObject MonsterObj = GameObject.Find ("Monster");
 		GameObject GemCount = (GameObject)Instantiate (Resources.Load ("Prefabs/Fx/GemCnt"));
@@ -1714,7 +1714,7 @@ public class GameTypeDrop : MonoBehaviour {
 		GemCount.transform.localPosition = new Vector3 (0, 0, 0);
 		GemCount.transform.localScale = new Vector3 (1, 1, 1);
 		UILabel GemQty = GemCount.GetComponentInChildren<UILabel> ();
-		GemQty.text = ((int)Mathf.RoundToInt (fGemCount)).ToString ();
+		GemQty.text = Mathf.RoundToInt (fGemCount).ToString ();
 		Destroy (GemCount, 2.0f);
 
 		m_nMonCnt += 1;

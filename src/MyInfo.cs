@@ -39,7 +39,7 @@ public class MyInfo : MonoBehaviour {
 	
 	public void SetCamera()
 	{
-		GameObject camObj = GameObject.Find("Camera") as GameObject;
+		GameObject camObj = GameObject.Find("Camera");
 		if(null != camObj)
 		{
 			Camera camSet = camObj.GetComponent<Camera>();
@@ -91,7 +91,7 @@ public class MyInfo : MonoBehaviour {
 	/// </summary>
 	public MonsterMgr GetMonMgr()
 	{
-		GameObject monMgrObj = GameObject.Find ("MonsterMgr") as GameObject;
+		GameObject monMgrObj = GameObject.Find ("MonsterMgr");
 		MonsterMgr monMgr = monMgrObj.GetComponent<MonsterMgr>();
 		
 		return monMgr;
@@ -99,7 +99,7 @@ public class MyInfo : MonoBehaviour {
 	
 	public CharMgr GetCharMgr()
 	{
-		GameObject charMgrObj = GameObject.Find ("CharMgr") as GameObject;
+		GameObject charMgrObj = GameObject.Find ("CharMgr");
 		CharMgr charMgr = charMgrObj.GetComponent<CharMgr>();
 		
 		return charMgr;
@@ -107,7 +107,7 @@ public class MyInfo : MonoBehaviour {
 	
 	public StageMgr GetStageMgr()
 	{
-		GameObject GameMgrObj = GameObject.Find ("StageMgr") as GameObject;
+		GameObject GameMgrObj = GameObject.Find ("StageMgr");
 		StageMgr stageMgr = GameMgrObj.GetComponent<StageMgr>();
 		
 		return stageMgr;
@@ -115,7 +115,7 @@ public class MyInfo : MonoBehaviour {
 	
 	public MiSDKProcessor GetMiSDKMgr()
 	{
-		GameObject GameMgrObj = GameObject.Find ("MiSDKProcess") as GameObject;
+		GameObject GameMgrObj = GameObject.Find ("MiSDKProcess");
 		MiSDKProcessor misdkMgr = GameMgrObj.GetComponent<MiSDKProcessor>();
 		
 		return misdkMgr;

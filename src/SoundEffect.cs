@@ -30,7 +30,7 @@ using UnityEngine;
 				GameObject obj = GameObject.Find("SoundEffect");
 				if(obj == null)
 				{
-					obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Mgr/SoundEffect")) as GameObject;
+					obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Mgr/SoundEffect"));
 				}
 				
 				_instance = obj.GetComponent<SoundEffect>();
