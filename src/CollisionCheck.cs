@@ -23,9 +23,7 @@ public class CollisionCheck : MonoBehaviour {
 		for(int i=0; i<m_startObj.Length; i++)
 		{
 			string strBreakCount = string.Format("Fin-{0:D2}",i+1);
-			GameObject obj = GameObject.Find(strBreakCount);
-			
-			m_startObj[i] = obj;
+			m_startObj[i] = GameObject.Find(strBreakCount);
 		}
 		m_IsFail = false;
 	}

@@ -120,8 +120,7 @@ public class GameTypeDrop : MonoBehaviour {
 			// Button prefab names must hold a '-' with the colour after it. DisableDropBall
 			// compares these against the sprite-name prefix before '-'.
 			string[] pref_color = m_ButtonPref[i].name.Split (new char[] { '-' });
-			string strColor = pref_color [1];
-			m_strColor [i] = strColor;
+			m_strColor [i] = pref_color [1];
 		}
 
 		// Lanes are found by scene name Start-01 to Start-06. Any lane that is missing stays null.
@@ -271,8 +270,7 @@ public class GameTypeDrop : MonoBehaviour {
 			UILocalize[] Locals = m_MonInfoObj.GetComponentsInChildren<UILocalize> ();
 			for (int i = 0; i < Locals.Length; i++) {
 				if (Locals [i].name.CompareTo (string.Format ("Label (MobName)")) == 0) {
-					string strKey = string.Format ("MobName{0:N0}", nID + 1);
-					Locals [i].key = strKey;
+					Locals [i].key = string.Format ("MobName{0:N0}", nID + 1);
 					break;
 				}
 			}
@@ -312,12 +310,10 @@ public class GameTypeDrop : MonoBehaviour {
 			// Stronger monster types speed up the countdown by a fixed amount added every frame
 			// while they live.
 			if (nTYpe == 1) {
-				float fDecSpdMB = MyInfo.Instance.GetStageMgr().fDecSpdMB;
-				m_fAddMonTime = fDecSpdMB;
+				m_fAddMonTime = MyInfo.Instance.GetStageMgr().fDecSpdMB;
 			} 
 			else if (nTYpe == 2) {
-				float fDecSpdBoss = MyInfo.Instance.GetStageMgr().fDecSpdBoss;
-				m_fAddMonTime = fDecSpdBoss;
+				m_fAddMonTime = MyInfo.Instance.GetStageMgr().fDecSpdBoss;
 			} 
 		} else {
 			EndGame (true);
@@ -607,8 +603,7 @@ public class GameTypeDrop : MonoBehaviour {
 			ShopContents [i] = GameObject.Find (strName);
 			UIButtonMessage ShopMsg = ShopContents [i].AddComponent<UIButtonMessage> ();
 			ShopMsg.target = gameObject;
-			string strFunction = string.Format ("OnShopButton_{0:N0}", i + 1);
-			ShopMsg.functionName = strFunction;
+			ShopMsg.functionName = string.Format ("OnShopButton_{0:N0}", i + 1);
 		}
 	}
 
@@ -760,8 +755,7 @@ public class GameTypeDrop : MonoBehaviour {
 		
 		GameObject DmgObj = GameObject.Find ("Label (MyDmg)");
 		UILabel DmgLabel = DmgObj.GetComponent<UILabel> ();
-		string strVal = MyInfo.Instance.GetDamageSrt (MyInfo.Instance.SaveCharAtk);
-		DmgLabel.text = strVal;
+		DmgLabel.text = MyInfo.Instance.GetDamageSrt (MyInfo.Instance.SaveCharAtk);
 
 		GameObject UpgGemObj = GameObject.Find ("Label (UpgradeGem)");
 		UILabel UpgGemLabel = UpgGemObj.GetComponent<UILabel> ();
@@ -774,8 +768,7 @@ public class GameTypeDrop : MonoBehaviour {
 		UILabel UpgDmgLabel = UpgDmgObj.GetComponent<UILabel> ();
 		// Shows the attack after one more upgrade, using the level the next upgrade would reach.
 		int CalDamage = MyInfo.Instance.SaveCharAtk + MyInfo.Instance.GetUpDamage(MyInfo.Instance.SaveCharLv + 1);
-		string strVal1 = MyInfo.Instance.GetDamageSrt (CalDamage);
-		UpgDmgLabel.text = strVal1;
+		UpgDmgLabel.text = MyInfo.Instance.GetDamageSrt (CalDamage);
 
 		if (MyInfo.Instance.SaveGem >= CalUpgrade) {
 			GameObject RedObj = GameObject.Find ("Sprite (RedBtn)");
@@ -1029,8 +1022,7 @@ public class GameTypeDrop : MonoBehaviour {
 		
 		// The colour is rolled once per stage start, so every normal ball in a run uses the same
 		// prefab colour.
-		int nColor = Random.Range (0, 4);
-		m_nColor = nColor;
+		m_nColor = Random.Range (0, 4);
 
 		if (m_ButtonStartPos != null) {
 			for (int i = 0; i < 6; i++) {
@@ -1111,8 +1103,7 @@ public class GameTypeDrop : MonoBehaviour {
 		m_DamageCount.transform.localScale = new Vector3 (1, 1, 1);
 
 		UILabel Damage = m_DamageCount.GetComponentInChildren<UILabel> ();
-		string strVal = MyInfo.Instance.GetDamageSrt (MyInfo.Instance.GetCharMgr().fCharAtk);
-		Damage.text = strVal;
+		Damage.text = MyInfo.Instance.GetDamageSrt (MyInfo.Instance.GetCharMgr().fCharAtk);
 
 		Destroy (m_DamageFx, 0.5f);
 		Destroy (m_DamageCount, 0.5f);
@@ -1986,8 +1977,7 @@ public class GameTypeDrop : MonoBehaviour {
 		m_DamageCount.transform.localScale = new Vector3 (1, 1, 1);
 
 		UILabel Damage = m_DamageCount.GetComponentInChildren<UILabel> ();
-		string strVal = MyInfo.Instance.GetDamageSrt (fCharAtk * nSkillType);
-		Damage.text = strVal;
+		Damage.text = MyInfo.Instance.GetDamageSrt (fCharAtk * nSkillType);
 
 		Destroy (m_DamageCount, 0.5f);
 	}

@@ -50,9 +50,7 @@ public class MyInfo : MonoBehaviour {
 				float ratio_w = 480.0f / Screen.width;
 				float ratio_h = 800.0f / Screen.height;
 				
-				float result = (ratio_w) > (ratio_h) ? (ratio_w) : (ratio_h);
-				
-				camSet.orthographicSize = result;
+				camSet.orthographicSize = ratio_w > ratio_h ? ratio_w : ratio_h;
 			}
 		}
 	}
@@ -92,33 +90,25 @@ public class MyInfo : MonoBehaviour {
 	public MonsterMgr GetMonMgr()
 	{
 		GameObject monMgrObj = GameObject.Find ("MonsterMgr");
-		MonsterMgr monMgr = monMgrObj.GetComponent<MonsterMgr>();
-		
-		return monMgr;
+		return monMgrObj.GetComponent<MonsterMgr>();
 	}
 	
 	public CharMgr GetCharMgr()
 	{
 		GameObject charMgrObj = GameObject.Find ("CharMgr");
-		CharMgr charMgr = charMgrObj.GetComponent<CharMgr>();
-		
-		return charMgr;
+		return charMgrObj.GetComponent<CharMgr>();
 	}
 	
 	public StageMgr GetStageMgr()
 	{
 		GameObject GameMgrObj = GameObject.Find ("StageMgr");
-		StageMgr stageMgr = GameMgrObj.GetComponent<StageMgr>();
-		
-		return stageMgr;
+		return GameMgrObj.GetComponent<StageMgr>();
 	}
 	
 	public MiSDKProcessor GetMiSDKMgr()
 	{
 		GameObject GameMgrObj = GameObject.Find ("MiSDKProcess");
-		MiSDKProcessor misdkMgr = GameMgrObj.GetComponent<MiSDKProcessor>();
-		
-		return misdkMgr;
+		return GameMgrObj.GetComponent<MiSDKProcessor>();
 	}
 	
 	
