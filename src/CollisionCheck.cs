@@ -22,8 +22,8 @@ public class CollisionCheck : MonoBehaviour {
 		
 		for(int i=0; i<m_startObj.Length; i++)
 		{
-			string strBreakCount = string.Format("Fin-{0:D2}",i+1);
-			m_startObj[i] = GameObject.Find(strBreakCount);
+			string strName = string.Format("Fin-{0:D2}",i+1);
+			m_startObj[i] = GameObject.Find(strName);
 		}
 		m_IsFail = false;
 	}

@@ -251,10 +251,10 @@ public class GameTypeDrop : MonoBehaviour {
 				Destroy(m_MonInfoObj, 0.5f);
 			}
 
-			int nTYpe = MyInfo.Instance.GetMonMgr ().m_nMonType[nID];
+			int nType = MyInfo.Instance.GetMonMgr ().m_nMonType[nID];
 
 			GameObject Popup = GameObject.Find ("Popup");
-			if (nTYpe == 1 || nTYpe == 2)
+			if (nType == 1 || nType == 2)
 			{
 				m_MonInfoObj = (GameObject)Instantiate (Resources.Load ("Prefabs/Popup/Mob Info (King)"));
 				// Shake starts after 0.3 seconds, and only for type 1 and type 2 monsters.
@@ -284,9 +284,9 @@ public class GameTypeDrop : MonoBehaviour {
 			}
 
 			float fGrade = MyInfo.Instance.GetMonMgr().m_nGrade;
-			float fMonTypeVal = MyInfo.Instance.GetMonMgr().m_fMonTypeVal[nTYpe];
-			float fMonHpCon = MyInfo.Instance.GetMonMgr().m_fMonHpCon[nTYpe];
-			int nLvCon = MyInfo.Instance.GetMonMgr().m_nLvCon[nTYpe];
+			float fMonTypeVal = MyInfo.Instance.GetMonMgr().m_fMonTypeVal[nType];
+			float fMonHpCon = MyInfo.Instance.GetMonMgr().m_fMonHpCon[nType];
+			int nLvCon = MyInfo.Instance.GetMonMgr().m_nLvCon[nType];
 			float fLVcommon = MyInfo.Instance.GetMonMgr().m_fLVcommon;
 
 			// Above level 1 a cubic level term is added. At level 1 the result is, for example,
@@ -309,10 +309,10 @@ public class GameTypeDrop : MonoBehaviour {
 			m_fAddMonTime = 0;
 			// Stronger monster types speed up the countdown by a fixed amount added every frame
 			// while they live.
-			if (nTYpe == 1) {
+			if (nType == 1) {
 				m_fAddMonTime = MyInfo.Instance.GetStageMgr().fDecSpdMB;
 			} 
-			else if (nTYpe == 2) {
+			else if (nType == 2) {
 				m_fAddMonTime = MyInfo.Instance.GetStageMgr().fDecSpdBoss;
 			} 
 		} else {
@@ -441,8 +441,8 @@ public class GameTypeDrop : MonoBehaviour {
 
 	void SetFxSound()
 	{
-		GameObject MusicOffObj = GameObject.Find ("Sprite (FxSoundOff)");
-		UISprite Toggle = MusicOffObj.GetComponent<UISprite> ();
+		GameObject FxSoundOffObj = GameObject.Find ("Sprite (FxSoundOff)");
+		UISprite Toggle = FxSoundOffObj.GetComponent<UISprite> ();
 		if (MyInfo.Instance.IsEffSound == 0)
 			Toggle.enabled = false;
 		else
@@ -1057,14 +1057,14 @@ public class GameTypeDrop : MonoBehaviour {
 		Animator AnimChar = CharObj.GetComponent<Animator> ();
 		AnimChar.SetTrigger ("CharAttack");
 
-		GameObject AttactObj = GameObject.Find ("Attack");
+		GameObject AttackObj = GameObject.Find ("Attack");
 		m_CharBasicAttack = (GameObject)Instantiate (Resources.Load ("Prefabs/Fx/Fx-BasicAttack"));
-		m_CharBasicAttack.transform.parent = AttactObj.transform;
+		m_CharBasicAttack.transform.parent = AttackObj.transform;
 		m_CharBasicAttack.transform.localPosition = new Vector3 (0, 0, 0);
 		m_CharBasicAttack.transform.localScale = new Vector3 (1, 1, 1);
 
 		TweenTransform Trans = m_CharBasicAttack.GetComponent<TweenTransform>(); 
-		Trans.from = AttactObj.transform;
+		Trans.from = AttackObj.transform;
 		
 		// The int range gives 0..4, matching the scene anchors Damage-0 to Damage-4.
 		m_nDamagePos = Random.Range (0, 5);
@@ -1239,9 +1239,9 @@ public class GameTypeDrop : MonoBehaviour {
 			}
 		}
 
-		Transform MarkTrans = m_DropBall[m_nDropCnt].transform;
+		Transform BallTrans = m_DropBall[m_nDropCnt].transform;
 		if (null != m_DropBall[m_nDropCnt]) {
-			MarkTrans.localPosition = new Vector3(m_ButtonStartPos [nStartPos].transform.localPosition.x, m_ButtonStartPos [nStartPos].transform.localPosition.y);
+			BallTrans.localPosition = new Vector3(m_ButtonStartPos [nStartPos].transform.localPosition.x, m_ButtonStartPos [nStartPos].transform.localPosition.y);
 		}
 		
 		// Slots are reused as a ring of 100. Wrapping to 0 overwrites the reference to an older
@@ -1671,9 +1671,9 @@ public class GameTypeDrop : MonoBehaviour {
 
 	void SetMonHP()
 	{
-		GameObject ObjTimer = GameObject.Find ("Progress Bar (MobHp)");
-		if (null != ObjTimer) {
-			UISlider Bar = ObjTimer.GetComponent<UISlider> ();
+		GameObject ObjHpBar = GameObject.Find ("Progress Bar (MobHp)");
+		if (null != ObjHpBar) {
+			UISlider Bar = ObjHpBar.GetComponent<UISlider> ();
 			Bar.value = m_fMonHP / m_fMaxMonHP;
 		}
 	}
@@ -1750,10 +1750,10 @@ public class GameTypeDrop : MonoBehaviour {
 
 		// This is read after the possible reset at line 1622, so the monster type table is indexed
 		// 0..34 by kills within the level.
-		int nTYpe = MyInfo.Instance.GetMonMgr().m_nMonType[m_nCheckMonCnt];
+		int nType = MyInfo.Instance.GetMonMgr().m_nMonType[m_nCheckMonCnt];
 		int nAddMaxDropBall = MyInfo.Instance.GetAddMaxDropBall (m_nMonLv);
 
-		if (nTYpe == 0) {
+		if (nType == 0) {
 			float fMin = MyInfo.Instance.GetStageMgr().fMBFastCycMin;
 			float fMax = MyInfo.Instance.GetStageMgr().fMBFastCycMax;
 
@@ -1776,9 +1776,9 @@ public class GameTypeDrop : MonoBehaviour {
 
 		float fAddTime = 0.0f;
 
-		if (nTYpe == 0) {
+		if (nType == 0) {
 			fAddTime = MyInfo.Instance.GetMonMgr ().m_fAddTime1;
-		} else if (nTYpe == 1) {
+		} else if (nType == 1) {
 			fAddTime = MyInfo.Instance.GetMonMgr ().m_fAddTime2;
 		} else {
 			fAddTime = MyInfo.Instance.GetMonMgr ().m_fAddTime3;
@@ -1866,9 +1866,9 @@ public class GameTypeDrop : MonoBehaviour {
 				m_fSkill1Cnt += 1;
 		}
 		
-		GameObject ObjTimer = GameObject.Find ("Progress (Skill)-1");
-		if (null != ObjTimer) {
-			UISlider Bar = ObjTimer.GetComponent<UISlider> ();
+		GameObject ObjGauge = GameObject.Find ("Progress (Skill)-1");
+		if (null != ObjGauge) {
+			UISlider Bar = ObjGauge.GetComponent<UISlider> ();
 			// The gauge fills as count / gauge size. When full it fires and resets to 0, and any
 			// overflow is dropped. For example, with size 10, 9 + 3 fires and leaves 0, not 2.
 			Bar.value = m_fSkill1Cnt / MyInfo.Instance.GetCharMgr().nSkillGage1;
@@ -1895,9 +1895,9 @@ public class GameTypeDrop : MonoBehaviour {
 				m_fSkill2Cnt += 1;
 		}
 		
-		GameObject ObjTimer = GameObject.Find ("Progress (Skill)-2");
-		if (null != ObjTimer) {
-			UISlider Bar = ObjTimer.GetComponent<UISlider> ();
+		GameObject ObjGauge = GameObject.Find ("Progress (Skill)-2");
+		if (null != ObjGauge) {
+			UISlider Bar = ObjGauge.GetComponent<UISlider> ();
 			Bar.value = m_fSkill2Cnt / MyInfo.Instance.GetCharMgr().nSkillGage2;
 
 
@@ -1923,9 +1923,9 @@ public class GameTypeDrop : MonoBehaviour {
 				m_fSkill3Cnt += 1;
 		}
 		
-		GameObject ObjTimer = GameObject.Find ("Progress (Skill)-3");
-		if (null != ObjTimer) {
-			UISlider Bar = ObjTimer.GetComponent<UISlider> ();
+		GameObject ObjGauge = GameObject.Find ("Progress (Skill)-3");
+		if (null != ObjGauge) {
+			UISlider Bar = ObjGauge.GetComponent<UISlider> ();
 			Bar.value = m_fSkill3Cnt / MyInfo.Instance.GetCharMgr().nSkillGage3;
 
 			if (m_fSkill3Cnt >= MyInfo.Instance.GetCharMgr().nSkillGage3)

@@ -101,14 +101,14 @@ public class MyInfo : MonoBehaviour {
 	
 	public StageMgr GetStageMgr()
 	{
-		GameObject GameMgrObj = GameObject.Find ("StageMgr");
-		return GameMgrObj.GetComponent<StageMgr>();
+		GameObject stageMgrObj = GameObject.Find ("StageMgr");
+		return stageMgrObj.GetComponent<StageMgr>();
 	}
 	
 	public MiSDKProcessor GetMiSDKMgr()
 	{
-		GameObject GameMgrObj = GameObject.Find ("MiSDKProcess");
-		return GameMgrObj.GetComponent<MiSDKProcessor>();
+		GameObject misdkMgrObj = GameObject.Find ("MiSDKProcess");
+		return misdkMgrObj.GetComponent<MiSDKProcessor>();
 	}
 	
 	
@@ -187,17 +187,17 @@ public class MyInfo : MonoBehaviour {
 		int nRandom= Random.Range(0,100);
 	
 		//몹 종류별 하나씩 나오다가, 확률에 의해 랜덤 3과 4되고, 나중에 증가 레벨별 5개 4 1개
-		int fFirstStageDropTime = GetStageMgr().nBadBallDropTime1[0];
-		int fSecondStageDropTime = GetStageMgr().nBadBallDropTime2[0];
+		int nFirstStageDropTime = GetStageMgr().nBadBallDropTime1[0];
+		int nSecondStageDropTime = GetStageMgr().nBadBallDropTime2[0];
 		
-		int fThirdStageDropTime = GetStageMgr().nBadBallDropTime1[1];
-		int fForthStageDropTime = GetStageMgr().nBadBallDropTime2[1];
+		int nThirdStageDropTime = GetStageMgr().nBadBallDropTime1[1];
+		int nFourthStageDropTime = GetStageMgr().nBadBallDropTime2[1];
 		
-		int [] aDec1 = {fFirstStageDropTime-3, fFirstStageDropTime-2, fFirstStageDropTime-1, fFirstStageDropTime};
-		int [] aDec2 = {fSecondStageDropTime-3, fSecondStageDropTime-2, fSecondStageDropTime-1, fSecondStageDropTime};
+		int [] aDec1 = {nFirstStageDropTime-3, nFirstStageDropTime-2, nFirstStageDropTime-1, nFirstStageDropTime};
+		int [] aDec2 = {nSecondStageDropTime-3, nSecondStageDropTime-2, nSecondStageDropTime-1, nSecondStageDropTime};
 		
-		int [] aLargeDec1 = {fThirdStageDropTime, fThirdStageDropTime-1, fThirdStageDropTime-2, fThirdStageDropTime-3, fThirdStageDropTime-4, fThirdStageDropTime-5};
-		int [] aLargeDec2 = {fForthStageDropTime, fForthStageDropTime-1, fForthStageDropTime-2, fForthStageDropTime-3, fForthStageDropTime-4, fForthStageDropTime-5};
+		int [] aLargeDec1 = {nThirdStageDropTime, nThirdStageDropTime-1, nThirdStageDropTime-2, nThirdStageDropTime-3, nThirdStageDropTime-4, nThirdStageDropTime-5};
+		int [] aLargeDec2 = {nFourthStageDropTime, nFourthStageDropTime-1, nFourthStageDropTime-2, nFourthStageDropTime-3, nFourthStageDropTime-4, nFourthStageDropTime-5};
 		
 		//수 * 10 %는 1, 나머지는 2
 		int [] aPer10 = {80, 60, 40, 20};
@@ -334,13 +334,13 @@ public class MyInfo : MonoBehaviour {
 		}
 		else if(10000 <= fDamage && 1000000 > fDamage)
 		{
-			float null_d = fDamage / 1000;
-			DmgStr = null_d.ToString() + "K";
+			float fScaled = fDamage / 1000;
+			DmgStr = fScaled.ToString() + "K";
 		}
 		else
 		{
-			float null_d = fDamage / 10000;
-			DmgStr = NumberProc((int)(null_d)) + "M";
+			float fScaled = fDamage / 10000;
+			DmgStr = NumberProc((int)fScaled) + "M";
 		}
 		
 		return DmgStr;
