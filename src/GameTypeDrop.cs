@@ -184,7 +184,7 @@ public class GameTypeDrop : MonoBehaviour {
 		System.Collections.Generic.List<int> IdxList = new System.Collections.Generic.List<int> ();
 		// Draws nAddCnt distinct lanes out of 0..5. Duplicates are skipped without counting, so
 		// the loop ends only when nAddCnt is 6 or less. When nAddCnt is 0 it still picks one lane,
-		// but line 199 ignores the list in that case.
+		// but the lane loop below ignores the list in that case.
 		while (!IsOp) {
 			int nIdx = Random.Range (0, 6);
 			if (false == IdxList.Contains (nIdx)) {
@@ -1748,7 +1748,7 @@ public class GameTypeDrop : MonoBehaviour {
 			m_fAddMonLvTime += fTime;
 		}
 
-		// This is read after the possible reset at line 1622, so the monster type table is indexed
+		// This is read after the level-up's possible reset above, so the monster type table is indexed
 		// 0..34 by kills within the level.
 		int nType = MyInfo.Instance.GetMonMgr().m_nMonType[m_nCheckMonCnt];
 		int nAddMaxDropBall = MyInfo.Instance.GetAddMaxDropBall (m_nMonLv);
@@ -1761,7 +1761,7 @@ public class GameTypeDrop : MonoBehaviour {
 			// nAddMaxDropBall, giving shorter waits between bursts.
 			float fRandom = Random.Range(fMin, fMax - nAddMaxDropBall);
 			// Bursts repeat every random cycle plus lane 0's current spawn interval, counted from
-			// this kill. Line 1581 stops any previous cycle first.
+			// this kill. The StopCoroutine calls at the top of NextMon end any previous cycle first.
 			StartCoroutine("OnStartSetDropBall1", fRandom + m_fMaxMakeBallTime[0]);
 		}
 		else {

@@ -4,11 +4,11 @@ using UnityEngine;
 최초 드롭 구슬 지연 시간 + 개수
 */
 
+/// <summary>
+/// Inspector-tuned stage data; it holds values only and has no logic.
+/// </summary>
 public class StageMgr : MonoBehaviour {
 	
-	/// <summary>
-	/// Inspector-tuned stage data; it holds values only and has no logic.
-	/// </summary>
 	public float fMinMakeTime;		//최소 드롭 시간
 	public float fMinMakeTimeLim;		//최소 드롭 시간 제한
 	
