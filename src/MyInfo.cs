@@ -352,32 +352,14 @@ public class MyInfo : MonoBehaviour {
 	/// </summary>
 	string NumberProc(int num)
 	{
-		string strRet = string.Empty;
-		
-		
 		string src = num.ToString();
 		
 		int iSrcLen = src.Length;
 		
 		if(2 < iSrcLen)
-		{
-			if (iSrcLen % 2 != 0) strRet = strRet + src.Substring(0, iSrcLen % 2);
-			src = src.Substring(iSrcLen % 2);
-			iSrcLen = src.Length;
-			
-			while(2 < iSrcLen )
-			{
-				strRet = strRet + src.Substring(0, 2);
-				src = src.Substring(2);
-				iSrcLen = src.Length;	
-			}
-			
-			strRet += "." + src;
-		}
-		else	
-			return src;
+			return src.Insert(iSrcLen - 2, ".");
 		
-		return strRet;
+		return src;
 	}
 	
 	public int GetAddMaxDropBall(int _nLv)
